@@ -1,0 +1,9 @@
+namespace evtaNor
+{
+	public class IfcProject
+	{
+		public IfcProject()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace evtaNor
+{
+	public class IfcSpace
+	{
+		public IfcSpace()
+		{
+		}
+	}
+}

@@ -8,7 +8,6 @@ namespace evtaNor {
 	using DevExpress.Utils.Extensions;
 
 	using bririzoLib;
-	using bririzoLib.ModelData.ModelDataDomain;
 
 	using ILVSLib;
 

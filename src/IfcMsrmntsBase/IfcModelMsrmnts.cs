@@ -76,7 +76,7 @@ namespace evtaNor
                 MeasurementNotificationMessage msg = (message as MeasurementNotificationMessage);
                 switch (msg.Code)
                 {
-                    case MeasurementNotificationCode.mcMsrmntChanged:
+                    case MeasurementNotificationCode.Change:
                         Update(msg.Msrmnt as IfcMsrmnt);break;
                 }
             }

@@ -6,6 +6,7 @@ using System.Linq;
 
 using ILStandardLIB;
 using HostServices;
+using bririzoLib;
 
 
 using ILVSLib;
@@ -213,7 +214,7 @@ namespace evtaNor {
     }
 
     public void New() {
-      Descr = ilStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("Measurement") + "...";
+      Descr = ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("Measurement") + "...";
       DoLoad();
 
       Expression = "[" + IfcModel.CalculatedProps + ".Count]";
@@ -242,9 +243,9 @@ namespace evtaNor {
 
       Versions.Clear();
       foreach (DataRow dr in TblMsrmntVersions.Rows) {
-        Guid modelId = dr.Field<Guid>("IMVModelId");
-        double value = dr.Field<Double>("IMVValue");
-        short flag = dr.Field<Int16>("IMVFlag");
+        Guid modelId = dr.Field<Guid>(MsrmntIfcFields.IMVIFCMODELGID.ToString());
+        double value = dr.Field<Double>(MsrmntIfcFields.IMVIFCVALUE.ToString());
+        short flag = dr.Field<Int16>(MsrmntIfcFields.IMVIFCFLAG.ToString());
         IfcMsrmntVersion iMsrmntV = new IfcMsrmntVersion { ModelId = modelId, Value = value, Flag = flag };
         Versions.Add(iMsrmntV);
       }
@@ -273,7 +274,7 @@ namespace evtaNor {
 
       SetIsClean();
 
-      Notifications.NotificationsManager.SendNotification(new MeasurementNotificationMessage(Proj.ProjGID) {
+      ILVSLib.Notifications.NotificationsManager.SendNotification(new MeasurementNotificationMessage(Proj.ProjGID) {
         Code = MeasurementNotificationCode.Change,
         Msrmnt = (object)this
       });
@@ -334,6 +335,7 @@ namespace evtaNor {
       m.TblMsrmnt.Rows[0].AcceptChanges();
       m.Descr = m.Descr + "...";
       m.TblMsrmnt.Rows[0].SetAdded();
+      m.TblMsrmntVersions.Clear();
       m.Save();
       return m.Id;
     }
@@ -357,7 +359,7 @@ namespace evtaNor {
           if (Ifc_expr.EndsWith(".Count", StringComparison.InvariantCultureIgnoreCase))
             val = (double)filterElmnts.Count();
         } else {
-          string ifc_group = ilStandardLIB.ilStandardLIB.StrUpToToken(ref Ifc_expr, ".");
+          string ifc_group = ILStandardLIB.ilStandardLIB.StrUpToToken(ref Ifc_expr, ".");
           foreach (IIfcObject elmnt in filterElmnts) {
             try {
               val += Model.GetPropValue(elmnt, ifc_group, Ifc_expr).toDouble();

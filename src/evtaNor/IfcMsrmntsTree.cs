@@ -22,7 +22,7 @@ namespace evtaNor {
 
     public IfcMsrmntsTree(IProjectDomainExt proj)
       : base(proj) {
-      Notifications.NotificationsManager.AddNotificationClient(this);
+      ILVSLib.Notifications.NotificationsManager.AddNotificationClient(this);
     }
 
     public override void Load(int groupId, bool clearSheets) {

@@ -109,7 +109,7 @@ namespace evtaNor
         MeasurementNotificationMessage msg = message as MeasurementNotificationMessage;
         switch (msg.Code)
         {
-          case MeasurementNotificationCode.UpdateIfcMsrmnt:
+          case MeasurementNotificationCode.Change:
             {
               Update(msg.Msrmnt as IfcMsrmnt);
               break;

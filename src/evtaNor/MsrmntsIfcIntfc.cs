@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 using HostServices;
 using exnLib;
@@ -98,6 +100,11 @@ namespace evtaNor
             CopyMsrmnts(prms as IfcCopyMsrmntsPrms);
             break;
         }
+        case ProjMdtrActions.GetVisibleElements:
+        case ProjMdtrActions.GetElmntsFilter:
+        {
+            return GetElmnts(prms as IfcMsrmnt, actionId == ProjMdtrActions.GetElmntsFilter);
+        }
       }
 
       return null;
@@ -113,12 +120,19 @@ namespace evtaNor
       DataTable dt = ds.Tables[0];
       foreach (DataRow dr in dt.Rows)
       {
-        dr["IMVModelId"] = prms.DestinationModelId;
+        dr[MsrmntIfcFields.IMVIFCMODELGID.ToString()] = prms.DestinationModelId;
         dr.AcceptChanges();
         dr.SetAdded();
       }
 
       this.m_Proj.Services.SaveData(Guid.Empty, ds);
+    }
+
+    private List<IIfcObject> GetElmnts(IfcMsrmnt msrmnt, bool checkedOfType)
+    {
+      if (msrmnt.Filter.IfcObjects == null) return new List<IIfcObject>();
+      return msrmnt.Filter.IfcObjects.Where(p => p.IsElement && !p.IsFilterHidden
+        && (!checkedOfType || (p.IfcType == msrmnt.Filter.ElmntsType && p.Checked == true))).ToList();
     }
 
     private void ClearModel()

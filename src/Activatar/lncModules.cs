@@ -1,0 +1,7 @@
+namespace Activatar
+{
+    public enum lncModules
+    {
+        Ifc
+    }
+}

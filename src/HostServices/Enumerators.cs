@@ -1,0 +1,20 @@
+namespace HostServices
+{
+    public enum DataItem
+    {
+        HostData,
+        Msrmnts,
+        IfcModelVersions,
+        MsrmntIfcModelVersions,
+        DRAWINGSV,
+        MSRMNTV,
+        MsrmntsDrngWbs,
+        MsrmntsIfcWbs
+    }
+
+    public enum ObjectUseMode
+    {
+        fmView,
+        LockMod
+    }
+}

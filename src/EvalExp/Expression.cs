@@ -21,9 +21,12 @@ namespace EvalExp
             if (newVariables)
                 m_Variables = new Dictionary<string, double>();
             Match assignment = Regex.Match(text, @"^\s*([A-Za-z_]\w*)\s*:=(.*)$");
-            m_Text = assignment.Success ? assignment.Groups[2].Value : text;
             if (assignment.Success)
+            {
                 m_Variable = assignment.Groups[1].Value;
+                text = assignment.Groups[2].Value;
+            }
+            m_Text = text;
         }
 
         public object Eval()

@@ -56,6 +56,17 @@ namespace Example
             proj.MdtrExec(ProjMdtrActions.BuildIfcModel, new BuildIfcModelPrms { vdDoc = doc, vdIfcComp = ifcComp, ModelId = modelId });
         }
 
+        public static IfcMsrmnt WallsMsrmnt(IProjectDomainExt proj, IfcModel model)
+        {
+            IfcMsrmnt msrmnt = new IfcMsrmnt(Guid.Empty, proj, model, ModelId, Guid.Empty);
+            msrmnt.Filter.ElmntsType = "IfcWall";
+            msrmnt.Expression = "[BaseQuantities.NetVolume]*2";
+            msrmnt.WbsId = WbsItemId;
+            msrmnt.Calculate(null);
+            msrmnt.Save();
+            return msrmnt;
+        }
+
         static vdIFCBuildingStorey Storey(string name, params vdIFCProduct[] products)
         {
             vdIFCBuildingStorey storey = new vdIFCBuildingStorey { Name = name };
@@ -84,12 +95,7 @@ namespace Example
             IfcMsrmntsTree msrmntsTree = MsrmntsIfcIntfc.MsrmntsIfcTree(proj);
             IfcWBSMsrmntsTree wbsTree = MsrmntsIfcIntfc.WbsMsrmntsIfcTree(proj);
 
-            IfcMsrmnt msrmnt = new IfcMsrmnt(Guid.Empty, proj, model, ModelId, Guid.Empty);
-            msrmnt.Filter.ElmntsType = "IfcWall";
-            msrmnt.Expression = "[BaseQuantities.NetVolume]*2";
-            msrmnt.WbsId = WbsItemId;
-            msrmnt.Calculate(null);
-            msrmnt.Save();
+            WallsMsrmnt(proj, model);
 
             Console.WriteLine("Element types:");
             foreach (IIfcObjectType type in model.GroupByType(true))

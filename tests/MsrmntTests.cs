@@ -75,7 +75,7 @@ namespace Tests
         [Fact]
         public void Calculate_SumsCountsAndKeepsTheValuePerModel()
         {
-            IfcMsrmnt msrmnt = Sample.WallsMsrmnt(m_Proj, m_Model);
+            IfcMsrmnt msrmnt = Program.WallsMsrmnt(m_Proj, m_Model);
             Assert.Equal(15, msrmnt.Value);
             IIfcObject wall2 = msrmnt.Filter.IfcObjects.Single(o => o.Name == "Wall 2");
             wall2.Checked = false;
@@ -106,7 +106,7 @@ namespace Tests
             try
             {
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("el-GR");
-                Assert.Equal(15, Sample.WallsMsrmnt(m_Proj, m_Model).Value);
+                Assert.Equal(15, Program.WallsMsrmnt(m_Proj, m_Model).Value);
             }
             finally
             {
@@ -118,7 +118,7 @@ namespace Tests
         public void Clone_CopiesToANewIdAndLeavesTheOriginal()
         {
             IfcMsrmntsTree tree = MsrmntsIfcIntfc.MsrmntsIfcTree(m_Proj);
-            IfcMsrmnt msrmnt = Sample.WallsMsrmnt(m_Proj, m_Model);
+            IfcMsrmnt msrmnt = Program.WallsMsrmnt(m_Proj, m_Model);
 
             Guid cloneId = msrmnt.Clone();
 
@@ -139,7 +139,7 @@ namespace Tests
         {
             IfcMsrmntsTree tree = MsrmntsIfcIntfc.MsrmntsIfcTree(m_Proj);
             IfcModelMsrmnts list = MsrmntsIfcIntfc.IfcModelMsrmnts(m_Proj, Program.ModelId);
-            IfcMsrmnt msrmnt = Sample.WallsMsrmnt(m_Proj, m_Model);
+            IfcMsrmnt msrmnt = Program.WallsMsrmnt(m_Proj, m_Model);
 
             msrmnt.Delete();
 

@@ -34,7 +34,7 @@ namespace Tests
             Assert.Equal((int)WBSMeasurementTreeNodeTypes.WBS, item.NodeType);
             Assert.Equal(group.Id, item.ParentId);
 
-            IfcMsrmnt msrmnt = Sample.WallsMsrmnt(m_Proj, m_Model);
+            IfcMsrmnt msrmnt = Program.WallsMsrmnt(m_Proj, m_Model);
             Assert.Equal(15, item.Value);
             IfcWBSMsrmntTreeNode node = tree.WbsMsrmntsTreeNodes.Single(n => n.ParentId == item.Id);
             Assert.Equal((int)WBSMeasurementTreeNodeTypes.Measurement, node.NodeType);
@@ -50,7 +50,7 @@ namespace Tests
         [Fact]
         public void CopyIfcMsrmnts_GivesTheDestinationModelTheSourceValues()
         {
-            IfcMsrmnt msrmnt = Sample.WallsMsrmnt(m_Proj, m_Model);
+            IfcMsrmnt msrmnt = Program.WallsMsrmnt(m_Proj, m_Model);
             Guid secondModelId = Guid.NewGuid();
 
             m_Proj.MdtrExec(ProjMdtrActions.CopyIfcMsrmnts, new IfcCopyMsrmntsPrms { SourceModelId = Program.ModelId, DestinationModelId = secondModelId });

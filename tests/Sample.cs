@@ -18,17 +18,6 @@ namespace Tests
             model = MsrmntsIfcIntfc.IfcModel(proj);
             return proj;
         }
-
-        public static IfcMsrmnt WallsMsrmnt(HostProject proj, IfcModel model)
-        {
-            IfcMsrmnt msrmnt = new IfcMsrmnt(Guid.Empty, proj, model, Program.ModelId, Guid.Empty);
-            msrmnt.Filter.ElmntsType = "IfcWall";
-            msrmnt.Expression = "[BaseQuantities.NetVolume]*2";
-            msrmnt.WbsId = Program.WbsItemId;
-            msrmnt.Calculate(null);
-            msrmnt.Save();
-            return msrmnt;
-        }
     }
 
     class Recorder : INotificationClient

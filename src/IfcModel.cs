@@ -76,8 +76,8 @@ namespace evtaNor {
 
 		[SecuritySafeCritical]
 		public void Load(vdIFCComponent vdIfcComp) {
-			RootId = (m_Doc.Model.Entities[0] as vdIFCDocument).Project.HandleId;
-			IfcModelTree = new BindingList<IIfcObject>(Load(vdIfcComp, string.Empty).OrderBy(p => p.ParentId + p.IfcType).ToList());
+			RootId = (m_Doc == null || m_Doc.Model.Entities.Count == 0 ? null : m_Doc.Model.Entities[0] as vdIFCDocument)?.Project.HandleId ?? 0;
+			IfcModelTree = new BindingList<IIfcObject>((Load(vdIfcComp, string.Empty) ?? new List<IIfcObject>()).OrderBy(p => p.ParentId + p.IfcType).ToList());
 		}
 
 		[SecuritySafeCritical]

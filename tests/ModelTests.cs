@@ -49,6 +49,9 @@ namespace Tests
 
             m_Proj.MdtrExec(ProjMdtrActions.ClearIfcModel, null);
             Assert.Null(MsrmntsIfcIntfc.IfcModel(m_Proj));
+
+            m_Proj.MdtrExec(ProjMdtrActions.BuildIfcModel, new BuildIfcModelPrms { vdDoc = new vdDocument(), ModelId = Guid.NewGuid() });
+            Assert.Empty(MsrmntsIfcIntfc.IfcModel(m_Proj).IfcModelTree);
         }
 
         [Fact]
@@ -101,6 +104,7 @@ namespace Tests
             Assert.Equal(IfcObjectPropType.iptNumeric, IfcObjectProp.GetPropType("12.5"));
             Assert.Equal(IfcObjectPropType.iptNumeric, IfcObjectProp.GetPropType(40));
             Assert.Equal(IfcObjectPropType.iptString, IfcObjectProp.GetPropType(""));
+            Assert.Equal(IfcObjectPropType.iptString, IfcObjectProp.GetPropType("   "));
             Assert.Equal(IfcObjectPropType.iptString, IfcObjectProp.GetPropType("-x"));
             Assert.Equal(IfcObjectPropType.iptString, IfcObjectProp.GetPropType(true));
         }

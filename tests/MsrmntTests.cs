@@ -70,6 +70,10 @@ namespace Tests
             msrmnt.Save();
             IIfcObject groundFloor = m_Model.IfcModelTree.Single(o => o.Name == "Ground floor");
             Assert.Equal(groundFloor.IfcGlobalId, Load(msrmnt.Id).Filter.ElmntsUnChecked);
+
+            msrmnt.Filter.ElmntsType = "IfcDoor";
+            msrmnt.Save();
+            Assert.Equal("IfcDoor", Load(msrmnt.Id).Filter.ElmntsType);
         }
 
         [Fact]
@@ -87,9 +91,14 @@ namespace Tests
             Assert.Equal(3, msrmnt.Value);
             msrmnt.Expression = "[BaseQuantities.NetVolume]*";
             Assert.False(msrmnt.Calculate(null));
+            msrmnt.Expression = "2]*[Alc_Calculated.Count";
+            Assert.False(msrmnt.Calculate(null));
             Assert.Equal(3, msrmnt.Value);
 
             IfcCalc calc = new IfcCalc { Expression = "[BaseQuantities.NetVolume]+[Count]" };
+            calc.Calc(msrmnt);
+            Assert.Equal(10.5, calc.Value);
+            calc.Expression = "2]*[Count";
             calc.Calc(msrmnt);
             Assert.Equal(10.5, calc.Value);
 
@@ -149,6 +158,11 @@ namespace Tests
                 new[] { "", "" }, new object[] { new MsrmntsLoadParams { MsrmntId = msrmnt.Id }, new IfcModelVersionsLoadParams { MsrmntId = msrmnt.Id } });
             Assert.Empty(ds.Tables[0].Rows);
             Assert.Empty(ds.Tables[1].Rows);
+
+            IfcMsrmnt ofThisModel = Program.WallsMsrmnt(m_Proj, m_Model);
+            IfcModelMsrmnts otherModel = MsrmntsIfcIntfc.IfcModelMsrmnts(m_Proj, Guid.NewGuid());
+            ofThisModel.Delete();
+            Assert.Empty(otherModel.Msrmnts);
         }
     }
 }

@@ -78,6 +78,7 @@ namespace Tests
             Guid id = Guid.NewGuid();
             ds.Tables[0].Rows.Add(m_Proj.ProjGID, id, Program.ModelId, m_Proj.MSRMNTOwnerGID, Program.WbsItemId, "Stored");
             m_Proj.Services.SaveData(Guid.Empty, ds);
+            Program.WallsMsrmnt(m_Proj, m_Model);
             Assert.DoesNotContain(MsrmntsIfcIntfc.MsrmntsIfcTree(m_Proj).MsrmntsTreeNodes, n => n.Id == id);
 
             NotificationsManager.SendNotification(new ProjectDomainNotificationMessage(m_Proj.ProjGID) { Code = ProjectDomainNotificationCode.Refresh });
@@ -86,6 +87,7 @@ namespace Tests
             Assert.Contains(MsrmntsIfcIntfc.MsrmntsIfcTree(m_Proj).MsrmntsTreeNodes, n => n.Id == id);
             Assert.NotSame(wbsTree, MsrmntsIfcIntfc.WbsMsrmntsIfcTree(m_Proj));
             Assert.Contains(MsrmntsIfcIntfc.WbsMsrmntsIfcTree(m_Proj).WbsMsrmntsTreeNodes, n => n.MsrmntId == id && n.ParentId == Program.WbsItemId);
+            Assert.Equal(15, MsrmntsIfcIntfc.WbsMsrmntsIfcTree(m_Proj).WbsMsrmntsTreeNodes.Single(n => n.Id == Program.WbsItemId).Value);
             var refreshed = recorder.Messages.OfType<ProjectViewNotificationMessage>().Where(m => m.Code == ProjectViewNotificationCode.Refresh)
                 .Select(m => (pncRefreshViewsInfo)m.Info).ToList();
             Assert.Contains(refreshed, i => i.IsIfcMsrmnts);

@@ -24,7 +24,11 @@ namespace evtaNor
                 {
                     break;
                 }
-                int i2 = exp.IndexOf("]");
+                int i2 = exp.IndexOf("]", i1);
+                if (i2 < 0)
+                {
+                    break;
+                }
                 string expListProp = exp.Substring(i1+1, i2-i1-1);
                 double iVal = 0;
                 IEnumerable<IIfcObject> els = msrmnt.Filter.IfcObjects.Where(p => p.IfcType == msrmnt.Filter.ElmntsType && p.Checked == true);

@@ -51,7 +51,7 @@ namespace evtaNor
                 // edited measurement
                 if (msrmnt.TblMsrmnt.Rows[0].RowState == DataRowState.Deleted)
                 {
-                    Msrmnts.Remove(sharedMsrmnts.First());
+                    Msrmnts.Remove(sharedMsrmnts.FirstOrDefault());
                     return;
                 }
                 else if (sharedMsrmnts.Count() > 0) sharedMsrmnts.First().Update(msrmnt);
@@ -64,7 +64,7 @@ namespace evtaNor
             }
             else if (msrmnt.IsDeleteMsrmnt)
             {
-                Msrmnts.Remove(sharedMsrmnts.First());
+                Msrmnts.Remove(sharedMsrmnts.FirstOrDefault());
                 return;
             }
 

@@ -10,7 +10,7 @@ namespace evtaNor
         public static IfcObjectPropType GetPropType(object propValue)
         {
             if (propValue.IsNumber()) return IfcObjectPropType.iptNumeric;
-            else if(propValue != null && !String.IsNullOrEmpty(propValue.ToString()))
+            else if(propValue != null && !String.IsNullOrWhiteSpace(propValue.ToString()))
             {
                 if(("+-").IndexOf(propValue.ToString().Trim()[0]) >= 0)
                 {

@@ -350,7 +350,8 @@ namespace evtaNor {
       while (true) {
         int idx1 = expr.IndexOf("[");
         if (idx1 < 0) break;
-        int idx2 = expr.IndexOf("]");
+        int idx2 = expr.IndexOf("]", idx1);
+        if (idx2 < 0) break;
 
         string Ifc_expr = expr.Substring(idx1 + 1, idx2 - idx1 - 1);
         List<IIfcObject> filterElmnts = visibleCheckedObjects ?? Proj.MdtrExec(ProjMdtrActions.GetElmntsFilter, this) as List<IIfcObject>;

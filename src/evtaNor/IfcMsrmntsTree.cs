@@ -62,7 +62,7 @@ namespace evtaNor {
 
       if (msrmnt.TblMsrmnt.Rows.Count == 1) {
         if (msrmnt.TblMsrmnt.Rows[0].RowState == DataRowState.Deleted)
-          MsrmntsTreeNodes.Remove(msrmntNode.First());
+          MsrmntsTreeNodes.Remove(msrmntNode.FirstOrDefault());
         else if (msrmntNode.Count() > 0)
           msrmntNode.First().UpdateIfcNode(msrmnt, null);
         else {
@@ -70,7 +70,7 @@ namespace evtaNor {
           n.UpdateIfcNode(msrmnt, null);
           MsrmntsTreeNodes.Add(n);
         }
-      } else if (msrmnt.IsDeleteMsrmnt) {
+      } else if (msrmnt.IsDeleteMsrmnt && msrmntNode.Count() > 0) {
         Guid parId = msrmntNode.First().ParentId;
         MsrmntsTreeNodes.Remove(msrmntNode.First());
         Renumber(MsrmntsTreeNodes, parId);

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using ILVSLib;
 using HostServices;
 using exnLib;
@@ -39,7 +40,7 @@ namespace evtaNor {
           Descr = dr.Field<String>("IfcMsrmntDescr") + "/" + dr.Field<String>("IfcMsrmntExpression");
           Unit = String.Empty;
           DrngId = dr.Field<Guid>("IfcMsrmntDocId");
-          Value = 0;
+          Value = dr.GetChildRows("IfcMsrmntValues").Where(v => v.Field<Int16>(MsrmntIfcFields.IMVIFCFLAG.ToString()) == 1).Sum(v => v.Field<double>(MsrmntIfcFields.IMVIFCVALUE.ToString()));
           NodeType = (int)WBSMeasurementTreeNodeTypes.Measurement;
         }
       } else if (msrmnt != null) {

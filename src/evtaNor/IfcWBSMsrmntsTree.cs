@@ -30,10 +30,12 @@ namespace evtaNor
       {
         Cursor.Current = Cursors.WaitCursor;
 
-        DataItem[] itms = new DataItem[] { DataItem.MsrmntsDrngWbs, DataItem.MsrmntsIfcWbs };
-        string[] gids = { Proj.ProjGID.ToString(), Proj.ProjGID.ToString() };
-        object[] prms = new object[2];
+        DataItem[] itms = new DataItem[] { DataItem.MsrmntsDrngWbs, DataItem.MsrmntsIfcWbs, DataItem.MsrmntIfcModelVersions };
+        string[] gids = { Proj.ProjGID.ToString(), Proj.ProjGID.ToString(), Proj.ProjGID.ToString() };
+        IIfcModel model = Proj.MdtrExec(ProjMdtrActions.IfcModel, null) as IIfcModel;
+        object[] prms = new object[] { null, null, new IfcModelVersionsLoadParams { ModelId = model == null ? Guid.Empty : model.ModelId } };
         DataSet dsMsrmts = Proj.Services.LoadData(Guid.Empty, null, itms, gids, prms, ObjectUseMode.LockMod, null);
+        dsMsrmts.Relations.Add("IfcMsrmntValues", dsMsrmts.Tables[1].Columns["IfcMsrmntId"], dsMsrmts.Tables[2].Columns[MsrmntIfcFields.IMVIFCIFCMSRMNTGID.ToString()], false);
 
         IEnumerable<IfcWBSMsrmntTreeNode> drngMsrmntsTreeNodes = from w in dsMsrmts.Tables[0].AsEnumerable() select new IfcWBSMsrmntTreeNode(w, true);
 

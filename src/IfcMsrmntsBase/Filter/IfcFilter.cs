@@ -84,11 +84,14 @@ namespace evtaNor
             // Check branch root first
             // could be more than one since the type could fits in more than one branch
             List<IIfcObject> parents = IfcObjects.Where(p => p.ParentId == 0).ToList();
-            if (parents[0].IsChecked)
+            foreach (IIfcObject parent in parents)
             {
-                CollectUnCheckedChildren(parents[0], unCheckedNodes, visibleObjects);
+                if (parent.IsChecked)
+                {
+                    CollectUnCheckedChildren(parent, unCheckedNodes, visibleObjects);
+                }
+                else unCheckedNodes.Add(parent);
             }
-            else unCheckedNodes.Add(parents[0]);
             return unCheckedNodes;
         }
         void CollectUnCheckedChildren(IIfcObject parent, List<IIfcObject> nodes, List<IIfcObject> visibleElmnts)

@@ -34,7 +34,7 @@ namespace evtaNor {
 
 		// holds already loaded types, used for poperties value search
 		private List<string> m_TypesLoaded = new List<string>();
-		private List<string> m_NumbericTypesLoaded = new List<string>();
+		private List<string> m_NumericTypesLoaded = new List<string>();
 		private List<IIfcObjectProp>  m_PropsList = new List<IIfcObjectProp>();
 		private List<IIfcObjectProp>  m_NumericPropsList = new List<IIfcObjectProp>();
 
@@ -82,7 +82,7 @@ namespace evtaNor {
 
 		[SecuritySafeCritical]
 		private List<IIfcObject> Load(vdIFCComponent vdIfcComp, string ifcType = "") {
-			var m_IfcObjects = new List<IIfcObject>();
+			var ifcObjects = new List<IIfcObject>();
 			var c = Cursor.Current;
 			try {
 				Cursor.Current = Cursors.WaitCursor;
@@ -98,64 +98,63 @@ namespace evtaNor {
 				Unit = doc.LUnits;
 
 				var project = doc.Project;
-				var objPrj = AddObject(m_IfcObjects, new IfcObject(0, typeof(IfcProject).Name, project.Name, project.Description, project));
+				AddObject(ifcObjects, new IfcObject(0, typeof(IfcProject).Name, project.Name, project.Description, project));
 
 				var site = doc.Project.Site;
-				var objSite = AddObject(m_IfcObjects, new IfcObject(project.HandleId, typeof(IfcSite).Name, site.Name, site.Description, site));
+				AddObject(ifcObjects, new IfcObject(project.HandleId, typeof(IfcSite).Name, site.Name, site.Description, site));
 					
 				var types = new List<IfcTypeObject>();
 				foreach (var building in site.Buildings) {
-					var objBld = AddObject(m_IfcObjects, new IfcObject(site.HandleId, typeof(IfcBuilding).Name, building.Name, building.Description, building));
+					AddObject(ifcObjects, new IfcObject(site.HandleId, typeof(IfcBuilding).Name, building.Name, building.Description, building));
 
 					foreach (var storey in building.BuildingStoreys) {
-						var objStrey = AddObject(m_IfcObjects, new IfcObject(building.HandleId, typeof(IfcBuildingStorey).Name, storey.Name, storey.Description, storey));
+						AddObject(ifcObjects, new IfcObject(building.HandleId, typeof(IfcBuildingStorey).Name, storey.Name, storey.Description, storey));
 
 						foreach (vdIFCProduct product in storey.Products) {
-							AddProduct(m_IfcObjects, types, storey.HandleId, product);
+							AddProduct(ifcObjects, types, storey.HandleId, product);
 						}
 					}
 				}
 
 				// In case if site contains products
-				foreach (vdIFC.vdIFCProduct product in site.Products)
+				foreach (vdIFCProduct product in site.Products)
 					if (product.IFCGlobalId != site.IFCGlobalId)
-						AddProduct(m_IfcObjects, types, site.HandleId, product);
+						AddProduct(ifcObjects, types, site.HandleId, product);
 
-				AddIfcTypes(m_IfcObjects, types);
+				AddIfcTypes(ifcObjects, types);
 			} finally {
 				Cursor.Current = c;
 			}
-			return m_IfcObjects;
+			return ifcObjects;
 		}
 
 		[SecuritySafeCritical]
 		private void AddIfcTypes(List<IIfcObject> ifcObjects, List<IfcTypeObject> ifcTypesAdded) {
 			foreach (var kv in ifcTypesAdded) {
-				var ifcType = IfcTypeDef;
-				var ifcTypeObj = AddObject(ifcObjects, new IfcObject(kv.ParentId, ifcType, kv.IfcType, string.Empty, null));
+				var ifcTypeObj = AddObject(ifcObjects, new IfcObject(kv.ParentId, IfcTypeDef, kv.IfcType, string.Empty, null));
 				ifcObjects.Where(obj => obj.ParentId == kv.ParentId && obj.IfcType == kv.IfcType).ForEach(o => o.ParentId = ifcTypeObj.Id);
 			}
 		}
 
 		[SecuritySafeCritical]
-		private void AddProduct(List<IIfcObject> m_IfcObjects, List<IfcTypeObject> ifcTypesAdded, ulong parentId, vdIFCProduct product) {
+		private void AddProduct(List<IIfcObject> ifcObjects, List<IfcTypeObject> ifcTypesAdded, ulong parentId, vdIFCProduct product) {
 			var ifctype = product.IFCType;
 			var ifctypeCrnt = ifcTypesAdded.Where(o => o.IfcType == ifctype && o.ParentId == parentId).FirstOrDefault();
             if (ifctypeCrnt == null)
 				ifcTypesAdded.Add(new IfcTypeObject { IfcType = product.IFCType, ParentId = parentId });
-			AddObject(m_IfcObjects, new IfcObject(parentId, product.IFCType, product.Name, product.Description, product));
+			AddObject(ifcObjects, new IfcObject(parentId, product.IFCType, product.Name, product.Description, product));
 		}
 
 		[SecuritySafeCritical]
-		private IIfcObject AddObject(List<IIfcObject> m_IfcObjects, IfcObject obj) {
+		private IIfcObject AddObject(List<IIfcObject> ifcObjects, IfcObject obj) {
 			if (obj.IfcObj != null) {
-				obj.Id = ((obj.IfcObj as vdObject).HandleId);
+				obj.Id = (obj.IfcObj as vdObject).HandleId;
 				obj.OnNeedRedraw += m_OnNeedRedraw;
 				if (obj.Id > m_MaxId)
 					m_MaxId = obj.Id;
 			} else
 				obj.Id = ++m_MaxId;
-			m_IfcObjects.Add(obj);
+			ifcObjects.Add(obj);
 			return obj;
 		}
 
@@ -174,12 +173,12 @@ namespace evtaNor {
 
             ulong parentIdRef = 0;
             ulong lastIfcTypeId = 0;
-            foreach (var sitemType in types) {
+            foreach (var typeObj in types) {
                     
-                var item = sitemType.Clone();
+                var item = typeObj.Clone();
                 typeTree.Add(item);               
                 
-                var nodeId = sitemType.ParentId;
+                var nodeId = typeObj.ParentId;
                 if (parentIdRef == 0 || parentIdRef != nodeId) {
                     parentIdRef = nodeId;
 					if (typeTree.Where(p => p.Id == nodeId).Count() == 0)
@@ -208,7 +207,7 @@ namespace evtaNor {
                 propsList = m_PropsList;
             }
             else {
-                typesLoaded = m_NumbericTypesLoaded;
+                typesLoaded = m_NumericTypesLoaded;
                 propsList = m_NumericPropsList;
             }
             if (typesLoaded.IndexOf(ifcType) >= 0) {
@@ -241,7 +240,7 @@ namespace evtaNor {
 					}
 				}
 				if (propsType == IfcObjectPropType.ListOfValuesNumerOrGroup) {
-					AdjustNumerisProps(ifcType, propsList);
+					AdjustNumericProps(ifcType, propsList);
 				}
 				typesLoaded.Add(ifcType);
 				return propsList;
@@ -250,7 +249,7 @@ namespace evtaNor {
 			}
 		}
 
-		private void AdjustNumerisProps(string ifcType, List<IIfcObjectProp> propsList) {
+		private void AdjustNumericProps(string ifcType, List<IIfcObjectProp> propsList) {
 			var bq = propsList.Where(tp => tp.IfcType == ifcType && tp.Name == CalculatedProps).FirstOrDefault();
 			if (bq == null)
 				propsList.Add(new IfcObjectProp(ifcType, IfcObjectPropType.Group, IfcObjectPropSource.Calculated, CalculatedProps));

@@ -35,16 +35,16 @@ namespace evtaNor
                 svStr(ref m_FilterElmntsType, value);
             }
         }
-        string m_FilterElmntsProps;
+        string m_FilterActiveStr;
         public string FilterActiveStr
         {
             get
             {
-                return m_FilterElmntsProps;
+                return m_FilterActiveStr;
             }
             set
             {
-                svStr(ref m_FilterElmntsProps, value);
+                svStr(ref m_FilterActiveStr, value);
             }
         }
         string m_FilterElmntsUnChecked;

@@ -26,12 +26,12 @@ namespace evtaNor
         public string PropGroup { get { return Type == IfcObjectPropType.iptArray ? String.Empty : this.Name.Substring(0, this.Name.IndexOf(".")); } }
         public string PropName { get { return Type == IfcObjectPropType.iptArray ? this.Name : this.Name.Remove(0, this.Name.IndexOf(".") + 1); } }
         public string PropOrder { get { return ((int)this.PropSource).ToString() + this.Name; } }
-        public IfcObjectProp(string ifcType, IfcObjectPropType type, IfcObjectPropSource propOrdering, string name)
+        public IfcObjectProp(string ifcType, IfcObjectPropType type, IfcObjectPropSource propSource, string name)
         {
             IfcType = ifcType;
             Name = name;
             Type = type;
-            PropSource = propOrdering;
+            PropSource = propSource;
         }
         
     }

@@ -332,7 +332,7 @@ namespace evtaNor {
 		// to place in the name and type selection node
 		private List<IIfcObject> GetIfcNonElementsTree() {
 			var ifcNonElements = typeof(IfcProject).Name + ";" + typeof(IfcSite).Name + ";" + typeof(IfcBuilding).Name + ";" + typeof(IfcBuildingStorey).Name;
-			var tmp = IfcModelTree.Where(p => ifcNonElements.IndexOf(p.IfcType) >= 0).ToList().OrderBy(p => p.Name).ToList();
+			var tmp = IfcModelTree.Where(p => ifcNonElements.IndexOf(p.IfcType) >= 0).OrderBy(p => p.Name).ToList();
 			var result = new List<IIfcObject>();
 			foreach (var o in tmp) {
 				result.Add(o.Clone());

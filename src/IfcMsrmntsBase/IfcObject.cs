@@ -117,8 +117,7 @@ namespace evtaNor
         [SecuritySafeCritical]
         vdIFCProducts GetIfcObjConnections()
         {
-            vdIFCProducts r = IfcObj is vdIFCProduct ? (IfcObj as vdIFCProduct).Connections : null;
-            return r;
+            return IfcObj is vdIFCProduct ? (IfcObj as vdIFCProduct).Connections : null;
         }
 
         void SetFilterHidden(bool val)

@@ -276,7 +276,7 @@ namespace evtaNor {
 
       ILVSLib.Notifications.NotificationsManager.SendNotification(new MeasurementNotificationMessage(Proj.ProjGID) {
         Code = MeasurementNotificationCode.Change,
-        Msrmnt = (object)this
+        Msrmnt = this
       });
     }
     public void Save() {
@@ -358,7 +358,7 @@ namespace evtaNor {
         double val = 0;
         if (Model.PropIsCalculated(Ifc_expr, Filter.ElmntsType)) {
           if (Ifc_expr.EndsWith(".Count", StringComparison.InvariantCultureIgnoreCase))
-            val = (double)filterElmnts.Count();
+            val = filterElmnts.Count();
         } else {
           string ifc_group = ILStandardLIB.ilStandardLIB.StrUpToToken(ref Ifc_expr, ".");
           foreach (IIfcObject elmnt in filterElmnts) {

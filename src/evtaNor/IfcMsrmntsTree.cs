@@ -48,7 +48,7 @@ namespace evtaNor {
           from msrmnt in ds.Tables[1].AsEnumerable()
           select new IfcMsrmntTreeNode(msrmnt);
         MsrmntsTreeNodes =
-          new BindingList<IfcMsrmntTreeNode>((from node in drawings.Union(msrmnts).ToList() select node).ToList());
+          new BindingList<IfcMsrmntTreeNode>(drawings.Union(msrmnts).ToList());
       } finally {
         Cursor.Current = saveCursor;
       }

@@ -40,7 +40,7 @@ namespace evtaNor
         IEnumerable<IfcWBSMsrmntTreeNode> drngMsrmntsTreeNodes = from w in dsMsrmts.Tables[0].AsEnumerable() select new IfcWBSMsrmntTreeNode(w, true);
 
         IEnumerable<IfcWBSMsrmntTreeNode> ifcMsrmntsTreeNodes = from msrmnt in dsMsrmts.Tables[1].AsEnumerable().Where(msrmnt => msrmnt.Field<Guid>("IfcMsrmntWBSId") != Guid.Empty)
-                                                                    select new IfcWBSMsrmntTreeNode(msrmnt, false); ;
+                                                                    select new IfcWBSMsrmntTreeNode(msrmnt, false);
 
         WbsMsrmntsTreeNodes = new BindingList<IfcWBSMsrmntTreeNode>(drngMsrmntsTreeNodes.Union(ifcMsrmntsTreeNodes).ToList());
 

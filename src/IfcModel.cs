@@ -76,7 +76,6 @@ namespace evtaNor {
 
 		[SecuritySafeCritical]
 		public void Load(vdIFCComponent vdIfcComp) {
-			RootId = (m_Doc == null || m_Doc.Model.Entities.Count == 0 ? null : m_Doc.Model.Entities[0] as vdIFCDocument)?.Project.HandleId ?? 0;
 			IfcModelTree = new BindingList<IIfcObject>((Load(vdIfcComp, string.Empty) ?? new List<IIfcObject>()).OrderBy(p => p.ParentId + p.IfcType).ToList());
 		}
 
@@ -98,6 +97,7 @@ namespace evtaNor {
 				Unit = doc.LUnits;
 
 				var project = doc.Project;
+				RootId = project.HandleId;
 				AddObject(ifcObjects, new IfcObject(0, typeof(IfcProject).Name, project.Name, project.Description, project));
 
 				var site = doc.Project.Site;
